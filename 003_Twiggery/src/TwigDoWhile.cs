@@ -1,0 +1,65 @@
+namespace Twiggery
+{
+    /// <summary>
+    /// Compiles "do { body } while (cond);" so the body always runs once before the condition is
+    /// tested.
+    /// </summary>
+    public class TwigDoWhile : Twig
+    {
+        public override void Parse(ref System.Collections.Generic.List<LexiconSplitter.Element> context)
+        {
+            parseKeyword(ref context, "do");
+
+            parseBody();
+
+            parseTail();
+        }
+
+        public override void PushAsm(ref TVM vm)
+        {
+            // Opens a loop block so break and continue jumps emitted inside the body can be
+            // patched when the block closes.
+            BrokenTwig.GetInstance().BlockBeginLoop(ref vm);
+
+            // Address of the first body instruction, passed to BlockEndLoop as the loop start.
+            int jumpBegin = vm.AsmCount;
+
+            // push body
+            base.PushAsm(ref vm);
+
+            subTwigTail.PushAsm(ref vm);
+
+            int addrA = (int)TVM.Asm.AddressingMode.CONSTANT;
+            int addrB = (int)TVM.Asm.AddressingMode.STACK_TOP;
+
+            int addressingMode = TVM.CombineAddressingMode(addrA, addrB);
+
+            // Sets the addressing mode for the following compare: constant operand A against the
+            // stack top.
+            TVM.Asm logPush = new TVM.LAM();      // LAM
+            logPush.Operand[0] = addressingMode;
+            vm.AsmPush(logPush);
+
+            TVM.Asm eq = new TVM.CNE();   // CNE
+            eq.Operand[0] = 0;
+            eq.Operand[1] = 0;
+
+            vm.AsmPush(eq);
+
+            // the following jump address is temporarily as default address with value
+            // zero(Because the value are uninitialized). It is replaced after all
+            // jump targets are generate
+            BrokenTwig.GetInstance().JumpContinue(vm.AsmCount);
+
+            // Its target is left unset here and filled in later through the JumpContinue entry
+            // recorded just above.
+            TVM.Asm jumpIfTrue = new TVM.JF();                  // JF
+            vm.AsmPush(jumpIfTrue);
+
+            int jumpEnd = vm.AsmCount;
+
+            // Must come after the JF is pushed so jumpEnd is the address following the whole loop.
+            BrokenTwig.GetInstance().BlockEndLoop(ref vm, jumpBegin, jumpEnd);
+        }
+    }
+}
