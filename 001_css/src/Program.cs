@@ -31,6 +31,8 @@ namespace css
             {
                 try
                 {
+                    // Without it the first CALL fails on a null plugin table; css loads no plugins.
+                    TVM.ClearPlugins();
                     tvm.Initialize();
                     // The timer starts before Load, so the reported milliseconds cover loading the
                     // script as well as running it.

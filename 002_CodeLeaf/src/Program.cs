@@ -106,18 +106,16 @@ namespace CodeLeaf
                 }
                 else
                 {
-                    // Arguments are joined with a trailing space, so a path that the shell split
-                    // at its spaces is rebuilt; hence the suffix tests include the space.
-                    string TWName = string.Empty;
-                    foreach (string arg in args)
-                        TWName = TWName + arg + " ";
-                    if (TWName.ToLower().EndsWith(".twg" + " "))
+                    // Arguments are joined with single spaces, so a path that the shell split at
+                    // its spaces is rebuilt.
+                    string TWName = string.Join(" ", args);
+                    if (TWName.ToLower().EndsWith(".twg"))
                     {
                         Application.Run(new FormMain(TWName));
                     }
                     else
                     {
-                        if (TWName.ToLower().EndsWith(".tad" + " "))
+                        if (TWName.ToLower().EndsWith(".tad"))
                         {
                             TVM rvm = new TVM();
                             // Plugins are loaded from the executable's folder before the working
@@ -125,8 +123,7 @@ namespace CodeLeaf
                             string plugins = new System.IO.FileInfo(Application.ExecutablePath).Directory.FullName + "\\Plugins";
                             TVM.ClearPlugins();
                             TVM.LoadPlugins(plugins, rvm);
-                            // TWName still carries its trailing space here, and the working
-                            // directory becomes the script's folder.
+                            // The working directory becomes the script's folder.
                             Environment.CurrentDirectory = new System.IO.FileInfo(TWName).Directory.ToString();
                             try
                             {

@@ -338,7 +338,7 @@ namespace Twiggery
 	
 						CompilerParameters csc_parameters = new CompilerParameters();
 						//  obtain .NET installation directory and assign complete path ref to mscorlib.dll.         
-						csc_parameters.ReferencedAssemblies.Add(System.Runtime.InteropServices.RuntimeEnvironment.GetRuntimeDirectory() + "mscorlib.dll");
+						csc_parameters.ReferencedAssemblies.Add(Path.Combine(System.Runtime.InteropServices.RuntimeEnvironment.GetRuntimeDirectory(), "mscorlib.dll"));
 						csc_parameters.ReferencedAssemblies.Add("System.dll");
 						csc_parameters.ReferencedAssemblies.Add("System.Data.dll");
 						csc_parameters.ReferencedAssemblies.Add("System.Deployment.dll");

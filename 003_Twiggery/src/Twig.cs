@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using LexiconSplitter;
 
 namespace Twiggery
 {
@@ -443,8 +442,8 @@ namespace Twiggery
             // Execution logic's head!!
             subTwigHead.PushAsm(ref vm);
             int re, rt;
-            re = TVM.IMM;
-            rt = TVM.IND;
+            re = TVM.AM_IMD;
+            rt = TVM.AM_STK;
             int lamMode = TVM.CombineAddressingMode(re, rt);
             #region Logic AnalysisMachine Asm
             TVM.Asm asmLam = new TVM.LAM();
@@ -508,8 +507,8 @@ namespace Twiggery
             // Execution logic's head!!
             subTwigHead.PushAsm(ref vm);
             int re, rt;
-            re = TVM.IMM;
-            rt = TVM.IND;
+            re = TVM.AM_IMD;
+            rt = TVM.AM_STK;
             int lamMode = TVM.CombineAddressingMode(re, rt);
             #region Logic AnalysisMachine Asm
             TVM.Asm asmLam = new TVM.LAM();
@@ -605,7 +604,7 @@ namespace Twiggery
             // ADD 0x0001 0x0004
             // LAM [IND][MEM]					
             // MOV 0x0001 0x0002
-            // JMP 0x0003							; CONTINUE JMP Place
+            // JMP 0x0003							; back to Condition; CONTINUE jumps to id+=step
             // Jump out of 'while' 'do-while' 'for' block
             float _id = SymbolTable.GetInstance().GetVariableIndex(id);
             // The step must be a numeric literal. float.Parse uses the current culture and throws
@@ -613,15 +612,15 @@ namespace Twiggery
             float _step = float.Parse(step);
             // From Index(Init)
             float _from;
-            int from_re = ScriptCommon.IsNumber(from) ? TVM.IMM : TVM.MEM;
-            int from_rt = TVM.MEM;
+            int from_re = ScriptCommon.IsNumber(from) ? TVM.AM_IMD : TVM.AM_RAM;
+            int from_rt = TVM.AM_RAM;
             int initMode = TVM.CombineAddressingMode(from_re, from_rt);
             #region Logic AnalysisMachine Asm
             TVM.Asm asmLamInit = new TVM.LAM();
             asmLamInit.Operand[0] = initMode;
             #endregion
             vm.AsmPush(asmLamInit);
-            _from = from_re == TVM.IMM ? float.Parse(from) : SymbolTable.GetInstance().GetVariableIndex(from);
+            _from = from_re == TVM.AM_IMD ? float.Parse(from) : SymbolTable.GetInstance().GetVariableIndex(from);
             #region Logic AnalysisMachine Asm
             TVM.Asm asmMovInit = new TVM.MOV();
             asmMovInit.Operand[0] = _from;
@@ -633,14 +632,14 @@ namespace Twiggery
             int condition = vm.AsmCount;
             // To Index
             float _to;
-            int to_re = ScriptCommon.IsNumber(to) ? TVM.IMM : TVM.MEM;
-            int conditionMode = TVM.CombineAddressingMode(TVM.MEM, to_re);
+            int to_re = ScriptCommon.IsNumber(to) ? TVM.AM_IMD : TVM.AM_RAM;
+            int conditionMode = TVM.CombineAddressingMode(TVM.AM_RAM, to_re);
             #region Logic AnalysisMachine Asm
             TVM.Asm asmLamCondition = new TVM.LAM();
             asmLamCondition.Operand[0] = conditionMode;
             #endregion
             vm.AsmPush(asmLamCondition);
-            _to = to_re == TVM.IMM ? float.Parse(to) : SymbolTable.GetInstance().GetVariableIndex(to);
+            _to = to_re == TVM.AM_IMD ? float.Parse(to) : SymbolTable.GetInstance().GetVariableIndex(to);
             #region Logic AnalysisMachine Asm
             TVM.Asm asmCmp = null;
             // A step of 0 or more uses CLE and a negative step uses CGE.
@@ -661,8 +660,9 @@ namespace Twiggery
             #endregion
             vm.AsmPush(asmJt);
             base.PushAsm(ref vm);
-            // ADD id Step
-            int addMode = TVM.CombineAddressingMode(TVM.MEM, TVM.IMM);
+            // ADD id Step; continue jumps land here
+            int stepAddr = vm.AsmCount;
+            int addMode = TVM.CombineAddressingMode(TVM.AM_RAM, TVM.AM_IMD);
             #region Logic AnalysisMachine Asm
             TVM.Asm asmLamAdd = new TVM.LAM();
             asmLamAdd.Operand[0] = addMode;
@@ -676,7 +676,7 @@ namespace Twiggery
             vm.AsmPush(asmAdd);
             // MOV id to 0x0000 to avoid Condition Changed
             int zero = 0;
-            int movMode = TVM.CombineAddressingMode(TVM.IND, TVM.MEM);
+            int movMode = TVM.CombineAddressingMode(TVM.AM_STK, TVM.AM_RAM);
             #region Logic AnalysisMachine Asm
             TVM.Asm asmLamMov = new TVM.LAM();
             asmLamMov.Operand[0] = movMode;
@@ -689,15 +689,15 @@ namespace Twiggery
             #endregion
             vm.AsmPush(asmMov);
 
-            // The closing JMP is recorded as a continue, so its target becomes condition.
-            BrokenTwig.GetInstance().JumpContinue(vm.AsmCount);
+            // The closing JMP goes back to condition.
             #region JumpAbslute AsmJmp result
             TVM.Asm asmJmp = new TVM.JMP();
+            asmJmp.Operand[0] = condition;
             #endregion
             vm.AsmPush(asmJmp);
             // One past the closing JMP, the first index outside the loop.
             int breakAddr = vm.AsmCount;
-            BrokenTwig.GetInstance().BlockEndLoop(ref vm, condition, breakAddr);
+            BrokenTwig.GetInstance().BlockEndLoop(ref vm, stepAddr, breakAddr);
         }
 
         private string id = "";
@@ -726,8 +726,8 @@ namespace Twiggery
             // Execution logic's head!!
             subTwigHead.PushAsm(ref vm);
             int re, rt;
-            re = TVM.IMM;
-            rt = TVM.IND;
+            re = TVM.AM_IMD;
+            rt = TVM.AM_STK;
             int lamMode = TVM.CombineAddressingMode(re, rt);
             #region Logic AnalysisMachine Asm
             TVM.Asm asmLam = new TVM.LAM();
@@ -760,172 +760,6 @@ namespace Twiggery
             vm.AsmPush(asmJmp);
             int breakAddr = vm.AsmCount;
             BrokenTwig.GetInstance().BlockEndLoop(ref vm, condition, breakAddr);
-        }
-    }
-
-    #endregion
-
-    #region DoWhile
-
-    public class TwigDoWhile : Twig
-    {
-        public override void Parse(ref List<LexiconSplitter.Element> context)
-        {
-            // 这里需要对 do 和  while (condition);三个部分分别处理
-            parseKeyword(ref context, "do");
-            parseBody();
-            parseTail();
-        }
-        public override void PushAsm(ref TVM vm)
-        {
-            BrokenTwig.GetInstance().BlockBeginLoop(ref vm);
-            // This index is the body start. Continue jumps and the closing JMP go back to it, not
-            // to the trailing condition.
-            int condition = vm.AsmCount;
-            base.PushAsm(ref vm);
-
-            // Execution logic's head!!
-            subTwigTail.PushAsm(ref vm);
-            int re, rt;
-            re = TVM.MEM;
-            rt = TVM.MEM;
-            int lamMode = TVM.CombineAddressingMode(re, rt);
-            #region Logic AnalysisMachine Asm
-            TVM.Asm asmLam = new TVM.LAM();
-            asmLam.Operand[0] = lamMode;
-            #endregion
-            vm.AsmPush(asmLam);
-
-            #region Logic AnalysisMachine Asm
-            TVM.Asm asmCe = new TVM.CE();
-            asmCe.Operand[0] = 0;
-            asmCe.Operand[1] = 0;
-            #endregion
-            vm.AsmPush(asmCe);
-
-            // The false jump after the condition becomes the loop's break target.
-            BrokenTwig.GetInstance().JumpBreak(vm.AsmCount);
-            #region Jump false AsmCe result
-            TVM.Asm asmJf = new TVM.JF();
-            #endregion
-            vm.AsmPush(asmJf);
-            BrokenTwig.GetInstance().JumpContinue(vm.AsmCount);
-            #region JumpAbslute asmJmp result
-            TVM.Asm asmJmp = new TVM.JMP();
-            asmJmp.Operand[0] = condition;
-            #endregion
-            vm.AsmPush(asmJmp);
-            int breakAddr = vm.AsmCount;
-            BrokenTwig.GetInstance().BlockEndLoop(ref vm, condition, breakAddr);
-        }
-    }
-
-    #endregion
-
-
-    #region Break
-
-    public class TwigBreak : Twig
-    {
-        public override void Parse(ref List<LexiconSplitter.Element> context)
-        {
-            parseKeyword(ref context, "break");
-        }
-        public override void PushAsm(ref TVM vm)
-        {
-            // Outside a loop, JumpBreak's Peek throws InvalidOperationException. The target is set
-            // when the loop ends.
-            BrokenTwig.GetInstance().JumpBreak(vm.AsmCount);
-            #region JumpAbslute asmJmp result
-            TVM.Asm asmJmp = new TVM.JMP();
-            #endregion
-            vm.AsmPush(asmJmp);
-        }
-    }
-
-    #endregion
-
-    #region Continue
-
-    public class TwigContinue : Twig
-    {
-        public override void Parse(ref List<LexiconSplitter.Element> context)
-        {
-            parseKeyword(ref context, "continue");
-        }
-        public override void PushAsm(ref TVM vm)
-        {
-            // The target is set to the loop's condition index when the loop ends.
-            BrokenTwig.GetInstance().JumpContinue(vm.AsmCount);
-            #region JumpAbslute asmJmp result
-            TVM.Asm asmJmp = new TVM.JMP();
-            #endregion
-            vm.AsmPush(asmJmp);
-        }
-    }
-
-    #endregion
-
-    #region Return
-
-    public class TwigReturn : Twig
-    {
-        public override void Parse(ref List<LexiconSplitter.Element> context)
-        {
-            parseKeyword(ref context, "return");
-        }
-        public override void PushAsm(ref TVM vm)
-        {
-            // The target is set when the function ends, to its final HLT.
-            BrokenTwig.GetInstance().JumpReturn(vm.AsmCount);
-            #region JumpAbslute asmJmp result
-            TVM.Asm asmJmp = new TVM.JMP();
-            #endregion
-            vm.AsmPush(asmJmp);
-        }
-    }
-
-    #endregion
-
-    #region Formula (In statement)
-
-    public class TwigFormula : Twig
-    {
-        public override void Parse(ref List<LexiconSplitter.Element> context)
-        {
-            // Just Full instruction
-            subTwigBody = LogicUtility.GetInstance().GetSuffixExpression(context);
-        }
-        /// <summary>
-        /// Overrides the base, so ProcessIfElse never runs on these postfix-ordered nodes.
-        /// </summary>
-        public override void PushAsm(ref TVM vm)
-        {
-            foreach (Twig output in base.subTwigBody)
-            {
-                output.PushAsm(ref vm);
-            }
-        }
-    }
-
-    #endregion
-
-    #region Able to insert to Scripts Instance - ElementContext
-
-    /// <summary>
-    /// Wraps a single token so it can sit in a twig list. It emits through the element's own
-    /// PushAsm.
-    /// </summary>
-    public class ElementContext : Twig
-    {
-        private LexiconSplitter.Element instance;
-        public ElementContext(LexiconSplitter.Element elem)
-        {
-            instance = elem;
-        }
-        public override void PushAsm(ref TVM vm)
-        {
-            instance.PushAsm(ref vm);
         }
     }
 

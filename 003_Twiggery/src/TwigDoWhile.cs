@@ -13,6 +13,12 @@ namespace Twiggery
             parseBody();
 
             parseTail();
+
+            // parseKeyword hands the ";" after "while ( cond )" back; it ends this statement.
+            if (0 < context.Count && ";" == context[0].Text)
+            {
+                context.RemoveAt(0);
+            }
         }
 
         public override void PushAsm(ref TVM vm)
@@ -29,8 +35,8 @@ namespace Twiggery
 
             subTwigTail.PushAsm(ref vm);
 
-            int addrA = (int)TVM.Asm.AddressingMode.CONSTANT;
-            int addrB = (int)TVM.Asm.AddressingMode.STACK_TOP;
+            int addrA = TVM.AM_IMD;
+            int addrB = TVM.AM_STK;
 
             int addressingMode = TVM.CombineAddressingMode(addrA, addrB);
 

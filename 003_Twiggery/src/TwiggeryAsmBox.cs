@@ -78,13 +78,13 @@ namespace Twiggery
                             // An unknown mode adds a null subitem so the columns stay aligned.
                             switch (flagB)
                             {
-                                case (int)TVM.Asm.AddressingMode.ADDRESS_BASED:
+                                case TVM.AM_RAM:
                                     lvistrA = "[" + tvm[i].Operand[0].ToString() + "]";
                                     break;
-                                case (int)TVM.Asm.AddressingMode.STACK_TOP:
+                                case TVM.AM_STK:
                                     lvistrA = "[#]";
                                     break;
-                                case (int)TVM.Asm.AddressingMode.CONSTANT:
+                                case TVM.AM_IMD:
                                     lvistrA = tvm[i].Operand[0].ToString();
                                     break;
                             }
@@ -96,13 +96,13 @@ namespace Twiggery
                             string lvistrB = null;
                             switch (flagC)
                             {
-                                case (int)TVM.Asm.AddressingMode.ADDRESS_BASED:
+                                case TVM.AM_RAM:
                                     lvistrB = "[" + tvm[i].Operand[1].ToString() + "]";
                                     break;
-                                case (int)TVM.Asm.AddressingMode.STACK_TOP:
+                                case TVM.AM_STK:
                                     lvistrB = "[#]";
                                     break;
-                                case (int)TVM.Asm.AddressingMode.CONSTANT:
+                                case TVM.AM_IMD:
                                     lvistrB = tvm[i].Operand[1].ToString();
                                     break;
                             }
