@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-
 namespace Twiggery
 {
     #region Define Twig class
