@@ -58,10 +58,11 @@ namespace Twiggery.Tests
         [Fact]
         public void CodeLeafRunsATadFileWithPlugins()
         {
-            string folder = TempFolder();
+            string folder = Path.Combine(TempFolder(), "sub");
+            Directory.CreateDirectory(folder);
             string tad = Path.Combine(folder, "write.tad");
             File.Copy(Scripts.SaveCompiled("function main()\n{\n    f = openFile(\"out.txt\", \"w\");\n    writeFile(f, \"n=\", 42);\n    closeFile(f);\n}"), tad);
-            Programs.Run("CodeLeaf.exe", tad);
+            Programs.Run("CodeLeaf.exe", "sub/write.tad", null, Path.GetDirectoryName(folder));
             Assert.Equal("n=42", File.ReadAllText(Path.Combine(folder, "out.txt")));
         }
 

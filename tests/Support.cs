@@ -95,9 +95,11 @@ namespace Twiggery.Tests
         /// <summary>
         /// Starts "mono program arguments" in a UTF-8 locale, with stdin closed after input.
         /// </summary>
-        public static Process Start(string program, string arguments, string input = null, string registry = null)
+        public static Process Start(string program, string arguments, string input = null, string registry = null, string directory = null)
         {
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path(program) + "\" " + arguments);
+            if (null != directory)
+                psi.WorkingDirectory = directory;
             psi.UseShellExecute = false;
             psi.RedirectStandardInput = true;
             psi.RedirectStandardOutput = true;
@@ -115,9 +117,9 @@ namespace Twiggery.Tests
         /// <summary>
         /// Runs the program to its end, within a minute, and returns what it printed.
         /// </summary>
-        public static string Run(string program, string arguments, string input = null)
+        public static string Run(string program, string arguments, string input = null, string directory = null)
         {
-            using (Process process = Start(program, arguments, input))
+            using (Process process = Start(program, arguments, input, null, directory))
             {
                 var output = process.StandardOutput.ReadToEndAsync();
                 if (!process.WaitForExit(60000))

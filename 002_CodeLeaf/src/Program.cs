@@ -123,7 +123,9 @@ namespace CodeLeaf
                             string plugins = new System.IO.FileInfo(Application.ExecutablePath).Directory.FullName + "\\Plugins";
                             TVM.ClearPlugins();
                             TVM.LoadPlugins(plugins, rvm);
-                            // The working directory becomes the script's folder.
+                            // The typed path is made full before the working directory becomes
+                            // the script's folder, so Load still finds the file.
+                            TWName = System.IO.Path.GetFullPath(TWName);
                             Environment.CurrentDirectory = new System.IO.FileInfo(TWName).Directory.ToString();
                             try
                             {
