@@ -16,6 +16,9 @@ namespace Twiggery.Tests
     c = 1 < 2 and not ( 3 >= 4 ) or false;
     d = not ( 1 == 1 ) or 2 ~= 2;
     e = 2 > 1 and 2 <= 2 and true;
+    m = - ( a - 1 ) * 2 + - sqrt(16);
+    r = a-1 + 7-2;
+    u=-3*-2;
     output(""a="", a + 1, n);
     x = input(""prompt"", ""title"");
     y = input() * 2 + sqrt(16);
@@ -26,6 +29,7 @@ namespace Twiggery.Tests
             Assert.Equal(1f, vm.Var("c"));
             Assert.Equal(0f, vm.Var("d"));
             Assert.Equal(1f, vm.Var("e"));
+            Assert.Equal(new[] { -24f, 15f, 6f }, new[] { vm.Var("m"), vm.Var("r"), vm.Var("u") });
             Assert.Equal(new[] { "a=12-10" }, vm.Outputs);
             Assert.Equal(5f, vm.Var("x"));
             Assert.Equal(12f, vm.Var("y"));
@@ -54,6 +58,12 @@ namespace Twiggery.Tests
         if (w >= 4) break;
     }
     do { d = d + 2; } while (d < 7);
+    do
+    {
+        u = u + 1;
+        if (u < 3) { continue; }
+        v = v + 1;
+    } while (u < 2);
     return;
     z = 1;
 }");
@@ -62,16 +72,19 @@ namespace Twiggery.Tests
             Assert.Equal(12f, vm.Var("s"));
             Assert.Equal(4f, vm.Var("w"));
             Assert.Equal(8f, vm.Var("d"));
+            Assert.Equal(new[] { 2f, 0f }, new[] { vm.Var("u"), vm.Var("v") });
             Assert.Equal(0f, vm.Var("z"));
         }
 
         [Fact]
-        public void BadFormulaThrowsAtItsToken()
+        public void BadScriptsThrow()
         {
             string script = "function main()\n{\n    x = 1 + ;\n}";
             ScriptException e = Assert.Throws<ScriptException>(() => Scripts.Compile(script));
             Assert.Equal(script.IndexOf('+'), e.StartPosition);
             Assert.Equal(script.IndexOf('+') + 1, e.EndPosition);
+            e = Assert.Throws<ScriptException>(() => Scripts.Compile("function main()\n{\n    a = 1;\n}\n}\n{"));
+            Assert.Equal("Unmatched brackets", e.Message);
         }
     }
 }

@@ -99,7 +99,7 @@ namespace Twiggery
                     // Single-character entries are separators and are returned alone, so "(("
                     // gives two tokens. The first multi-character entry containing the character
                     // wins, so a digit or '-' matches "0123456789.-" before the letter table or
-                    // the operator table.
+                    // the operator table, and '-' begins a number's run.
                     if (1 == token.Length && token[0] == buffer[0])
                     {
                         if (buffer.Length >= 2)
@@ -124,8 +124,8 @@ namespace Twiggery
                 if (string.Empty != splitter)
                 {
                     // Consumes the longest run of characters from the same table. For example ">="
-                    // becomes one token, but "-1" is taken whole as a number run, and "a1" starts
-                    // in the letter table.
+                    // becomes one token, "-1" is taken whole as a number run, and "a1" starts in
+                    // the letter table. A '-' only begins a run, so "7-2" and "=-" stop before it.
                     bool finish = splitter.IndexOf(buffer[0]) < 0;
 
                     int i = 0;
@@ -142,7 +142,7 @@ namespace Twiggery
                             return buffer;
                         }
 
-                        finish = splitter.IndexOf(buffer[i]) < 0;
+                        finish = splitter.IndexOf(buffer[i]) < 0 || '-' == buffer[i];
                     }
 
                     elem = buffer.Substring(0, i);
@@ -152,9 +152,8 @@ namespace Twiggery
                 {
                     //其余的情况，一般都是标识符
                     splitter = string.Empty;
-                    // Indices 2 onward (operator characters, then each separator) form the stop
-                    // set for a name or number. Whitespace is not in it, so a run such as "a b"
-                    // only stops at the next operator or separator.
+                    // Indices 2 onward (operator characters, then each separator) and whitespace
+                    // form the stop set for a run of characters outside all tables, such as "!".
                     for (int i = 2; i < TABLE_CHAR.Length; i++)
                     {
                         splitter += TABLE_CHAR[i];
@@ -173,7 +172,7 @@ namespace Twiggery
                             return buffer;
                         }
 
-                        finish = splitter.IndexOf(buffer[j]) >= 0;
+                        finish = splitter.IndexOf(buffer[j]) >= 0 || TABLE_TRIM.IndexOf(buffer[j]) >= 0;
                     }
 
                     elem = buffer.Substring(0, j);
@@ -256,6 +255,19 @@ namespace Twiggery
                 preElemIndex += trimStart(ref buffer); //去掉空白符
 
                 string elemString = getElement(ref buffer); //一个Token
+
+                // A '-' right after an operand is a binary minus, not a number's sign, so "a-1"
+                // gives "a", "-", "1".
+                if (1 < elemString.Length && '-' == elemString[0] && 0 < ElementList.Count)
+                {
+                    LexiconSplitter.Element last = ElementList[ElementList.Count - 1];
+                    if (")" == last.Text || Element.SCRIPT_ANALYSER_ELEMENT_TYPE.IDENTIFIER == last.ElementType
+                        || Element.SCRIPT_ANALYSER_ELEMENT_TYPE.CONST == last.ElementType)
+                    {
+                        buffer = elemString.Substring(1) + buffer;
+                        elemString = "-";
+                    }
+                }
 
                 if (string.Empty != elemString)
                 {

@@ -87,7 +87,7 @@ namespace Twiggery
         public static bool operator <(AutoTipItem i1, AutoTipItem i2)
         {
             // Orders tips by lowercased input. Used only by ScriptAutoTipBox.Sort.
-            return i1.inputString.CompareTo(i2.inputString) == -1;
+            return i1.inputString.CompareTo(i2.inputString) < 0;
         }
         /// <summary>
         /// To compare two ToolTipItem is more than another
@@ -97,7 +97,7 @@ namespace Twiggery
         /// <returns></returns>
         public static bool operator >(AutoTipItem i1, AutoTipItem i2)
         {
-            return i1.inputString.CompareTo(i2.inputString) == 1;
+            return i1.inputString.CompareTo(i2.inputString) > 0;
         }
         #endregion
 

@@ -179,14 +179,10 @@ namespace Twiggery
 				return;
 			}
 
-			// perform any lexical processing here
-			analyzing = true;
-
+			// perform any lexical processing here; ColorText sets and clears the flag itself.
 			// The timer is disabled before coloring, so each enable gives one full recolor.
 			timer.Enabled = false;
 			ColorText(true);
-
-			analyzing = false;
 		}
 
 		protected override void OnTextChanged(EventArgs e)

@@ -128,30 +128,27 @@ namespace Twiggery
         /// <param name="elems">TwigScript Element sequence</param>
         private void matchBracket(List<LexiconSplitter.Element> elems)
         {
-            int braceDepth = 0;
-            int parenDepth = 0;
+            // The close brackets still awaited, the innermost on top, so each close bracket must
+            // match the last open one.
+            Stack<string> awaited = new Stack<string>();
 
             foreach (LexiconSplitter.Element e in elems)
             {
                 if (e.Text == "(")
                 {
-                    parenDepth++;
-                }
-                else if (e.Text == ")")
-                {
-                    parenDepth--;
+                    awaited.Push(")");
                 }
                 else if (e.Text == "{")
                 {
-                    braceDepth++;
+                    awaited.Push("}");
                 }
-                else if (e.Text == "}")
+                else if ((e.Text == ")" || e.Text == "}") && (0 == awaited.Count || awaited.Pop() != e.Text))
                 {
-                    braceDepth--;
+                    throw new ScriptException("Unmatched brackets");
                 }
             }
 
-            if (braceDepth != 0 || parenDepth != 0)
+            if (0 != awaited.Count)
             {
                 throw new ScriptException("Unmatched brackets");
             }

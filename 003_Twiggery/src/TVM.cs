@@ -203,42 +203,48 @@ namespace Twiggery
 			FileStream fs = null;
 			fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
 			BinaryReader reader = new BinaryReader(fs);
-			int i;
-	
-			for( i = 0; i < this.functionCallTable.Length; ++i)
+			// The file is closed even when a corrupt or mismatched file throws part way.
+			try
 			{
-				this.functionCallTable[i] = readTableString(reader);
-			}
+				int i;
 	
-			for (i = 0; i < this.stringTable.Length; ++i)
-			{
-				this.stringTable[i] = readTableString(reader);
-			}
+				for( i = 0; i < this.functionCallTable.Length; ++i)
+				{
+					this.functionCallTable[i] = readTableString(reader);
+				}
+	
+				for (i = 0; i < this.stringTable.Length; ++i)
+				{
+					this.stringTable[i] = readTableString(reader);
+				}
 			
-			int stackCount = reader.ReadInt32();
-			this.asmStack.Clear();
-			for (i = 0; i < stackCount; ++i)
-			{
-				byte opcode = reader.ReadByte();
-				float operand1 = reader.ReadSingle();
-				float operand2 = reader.ReadSingle();
+				int stackCount = reader.ReadInt32();
+				this.asmStack.Clear();
+				for (i = 0; i < stackCount; ++i)
+				{
+					byte opcode = reader.ReadByte();
+					float operand1 = reader.ReadSingle();
+					float operand2 = reader.ReadSingle();
 	
-				Type type;
-				if (!Asm.BYTE_TYPE.TryGetValue(opcode, out type))
-					throw new ScriptException("Unknown TASM opcode " + opcode.ToString());
-				TVM.Asm asm = (TVM.Asm)Activator.CreateInstance(type);
-				// Only as many floats as the instruction type holds are copied. The rest of the 8
-				// operand bytes are read and dropped, so the stream stays aligned.
-				if (null != asm.Operand && 1 <= asm.Operand.Length)
-					asm.Operand[0] = operand1;
-				if (null != asm.Operand && 2 <= asm.Operand.Length)
-					asm.Operand[1] = operand2;
+					Type type;
+					if (!Asm.BYTE_TYPE.TryGetValue(opcode, out type))
+						throw new ScriptException("Unknown TASM opcode " + opcode.ToString());
+					TVM.Asm asm = (TVM.Asm)Activator.CreateInstance(type);
+					// Only as many floats as the instruction type holds are copied. The rest of the 8
+					// operand bytes are read and dropped, so the stream stays aligned.
+					if (null != asm.Operand && 1 <= asm.Operand.Length)
+						asm.Operand[0] = operand1;
+					if (null != asm.Operand && 2 <= asm.Operand.Length)
+						asm.Operand[1] = operand2;
 	
-				this.asmStack.Add(asm);
+					this.asmStack.Add(asm);
+				}
 			}
-						
-			reader.Close();
-			fs.Close();
+			finally
+			{
+				reader.Close();
+				fs.Close();
+			}
 		}
 
 		private static string readTableString(BinaryReader reader)
@@ -313,7 +319,7 @@ namespace Twiggery
 		/// <param name="_instance">the instance of tvm that will bind plugins to</param>
 		/// <remarks>available plugin types:
 		/// DLL type with interface defined or a plain one,
-		/// C# sourcecode type 
+		/// C# or VB sourcecode type 
 		/// </remarks>
 		protected static void loadPlugin(string path, string type, TVM _instance)
 		{
@@ -328,13 +334,14 @@ namespace Twiggery
 						ass = Assembly.LoadFile(path);
 						break;
 					case "cs":
+					case "vb":
 						#region Compile Temp Process
 						FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
 						StreamReader sr = new StreamReader(fs);
 						string source = sr.ReadToEnd();
 						sr.Close();
 						fs.Close();
-						CSharpCodeProvider csharpCodeProvider = new CSharpCodeProvider();
+						CodeDomProvider codeProvider = "vb" == type ? (CodeDomProvider)new VBCodeProvider() : new CSharpCodeProvider();
 	
 						CompilerParameters csc_parameters = new CompilerParameters();
 						//  obtain .NET installation directory and assign complete path ref to mscorlib.dll.         
@@ -351,7 +358,7 @@ namespace Twiggery
 						// the source.
 						csc_parameters.GenerateInMemory = true;
 	
-						CompilerResults csc_results = csharpCodeProvider.CompileAssemblyFromSource(csc_parameters, new string[] { source });
+						CompilerResults csc_results = codeProvider.CompileAssemblyFromSource(csc_parameters, new string[] { source });
 						StringBuilder sb = new StringBuilder("Output:\n");
 						foreach (string output in csc_results.Output)
 							sb.Append(output + "\n");
@@ -1233,8 +1240,8 @@ namespace Twiggery
 			/// </summary>
 			public static void ToBytes(Asm asm, ref List<byte> bytes)
 			{
-				float op1 = asm.operand.Length >= 1 ? asm.operand[0] : 0;
-				float op2 = asm.operand.Length >= 2 ? asm.operand[1] : 0;
+				float op1 = null != asm.operand && asm.operand.Length >= 1 ? asm.operand[0] : 0;
+				float op2 = null != asm.operand && asm.operand.Length >= 2 ? asm.operand[1] : 0;
 
 				byte[] operand1 = parseNumberToBytes(op1);
 				byte[] operand2 = parseNumberToBytes(op2);
@@ -1261,9 +1268,9 @@ namespace Twiggery
 
 				Type type = BYTE_TYPE[opcode];
 				TVM.Asm asm = (TVM.Asm)Activator.CreateInstance(type);
-				if (asm.operand.Length >= 1)
+				if (null != asm.operand && asm.operand.Length >= 1)
 					asm.operand[0] = operand1;
-				if (asm.operand.Length >= 2)
+				if (null != asm.operand && asm.operand.Length >= 2)
 					asm.operand[1] = operand2;
 				return asm;
 			}

@@ -27,12 +27,14 @@ namespace Twiggery
             // patched when the block closes.
             BrokenTwig.GetInstance().BlockBeginLoop(ref vm);
 
-            // Address of the first body instruction, passed to BlockEndLoop as the loop start.
+            // Address of the first body instruction, where a true condition jumps back to.
             int jumpBegin = vm.AsmCount;
 
             // push body
             base.PushAsm(ref vm);
 
+            // The condition's first instruction, passed to BlockEndLoop for continue jumps.
+            int condition = vm.AsmCount;
             subTwigTail.PushAsm(ref vm);
 
             int addrA = TVM.AM_IMD;
@@ -52,20 +54,14 @@ namespace Twiggery
 
             vm.AsmPush(eq);
 
-            // the following jump address is temporarily as default address with value
-            // zero(Because the value are uninitialized). It is replaced after all
-            // jump targets are generate
-            BrokenTwig.GetInstance().JumpContinue(vm.AsmCount);
-
-            // Its target is left unset here and filled in later through the JumpContinue entry
-            // recorded just above.
             TVM.Asm jumpIfTrue = new TVM.JF();                  // JF
+            jumpIfTrue.Operand[0] = jumpBegin;
             vm.AsmPush(jumpIfTrue);
 
             int jumpEnd = vm.AsmCount;
 
             // Must come after the JF is pushed so jumpEnd is the address following the whole loop.
-            BrokenTwig.GetInstance().BlockEndLoop(ref vm, jumpBegin, jumpEnd);
+            BrokenTwig.GetInstance().BlockEndLoop(ref vm, condition, jumpEnd);
         }
     }
 }

@@ -8,13 +8,41 @@ namespace Twiggery
     public class TwigFormula : Twig
     {
         /// <summary>
+        /// Brackets open so far, the depths at which a negated bracket or call closes, and the ")"
+        /// last added after a negated name, which moves to the call's end if a "(" follows.
+        /// </summary>
+        private int depth = 0;
+        private Stack<int> negativeDepths = new Stack<int>();
+        private LexiconSplitter.Element negativeClose;
+
+        /// <summary>
         /// Rewrites a unary minus as "(0 - x)" once the operand after it has arrived, so the
         /// formula processor only sees binary minus. Minus counts as unary when nothing precedes
         /// it, or when the previous token is not a constant, identifier or ")". Example: "a = - b"
-        /// becomes "a = ( 0 - b )".
+        /// becomes "a = ( 0 - b )", and "- f ( x )" becomes "( 0 - f ( x ) )".
         /// </summary>
         private void processNegative(ref System.Collections.Generic.List<LexiconSplitter.Element> contextBody)
         {
+            LexiconSplitter.Element last = contextBody[contextBody.Count - 1];
+            if ("(" == last.Text)
+            {
+                depth++;
+                if (contextBody.Count > 1 && negativeClose == contextBody[contextBody.Count - 2])
+                {
+                    contextBody.RemoveAt(contextBody.Count - 2);
+                    negativeDepths.Push(depth);
+                }
+            }
+            else if (")" == last.Text)
+            {
+                if (0 < negativeDepths.Count && depth == negativeDepths.Peek())
+                {
+                    negativeDepths.Pop();
+                    contextBody.Add(new LexiconSplitter.Element(")", LexiconSplitter.Element.SCRIPT_ANALYSER_ELEMENT_TYPE.SEPERATOR));
+                }
+                depth--;
+            }
+
             // Runs after each token is appended, so the last token is the operand and the one
             // before it the candidate minus.
             if (contextBody.Count > 1 && "-" == contextBody[contextBody.Count - 2].Text)
@@ -25,10 +53,18 @@ namespace Twiggery
                     contextBody[contextBody.Count - 3].Text != ")"))
                 {
                     // Both inserts use Count - 2; after the first insert that index still lands
-                    // right before the minus, giving "( 0 -".
+                    // right before the minus, giving "( 0 -". A bracket's ")" comes when it closes.
                     contextBody.Insert(contextBody.Count - 2, new LexiconSplitter.Element("(", LexiconSplitter.Element.SCRIPT_ANALYSER_ELEMENT_TYPE.SEPERATOR));
                     contextBody.Insert(contextBody.Count - 2, new LexiconSplitter.Element("0", LexiconSplitter.Element.SCRIPT_ANALYSER_ELEMENT_TYPE.CONST));
-                    contextBody.Add(new LexiconSplitter.Element(")", LexiconSplitter.Element.SCRIPT_ANALYSER_ELEMENT_TYPE.SEPERATOR));
+                    if ("(" == last.Text)
+                    {
+                        negativeDepths.Push(depth);
+                    }
+                    else
+                    {
+                        negativeClose = new LexiconSplitter.Element(")", LexiconSplitter.Element.SCRIPT_ANALYSER_ELEMENT_TYPE.SEPERATOR);
+                        contextBody.Add(negativeClose);
+                    }
                 }
             }
         }
