@@ -88,13 +88,15 @@ namespace Twiggery.Tests
     closeFile(f);
     f = openFile(""" + file + @""", ""r"");
     a = readFile(f);
-    b = readFile(f, 0, 2);
+    b = readFile(f, 1, 2);
+    e = 7;
+    e = readFile(f);
     closeFile(f);
 }");
             Assert.Equal(new[] { 7f, 3f, 0f }, new[] { vm.Var("v"), vm.Var("n"), vm.Var("m") });
             Assert.NotEqual(0f, vm.Var("t"));
             Assert.Equal(18f, vm.Var("p"));
-            Assert.Equal(new[] { 34f, 56f }, new[] { vm.Var("a"), vm.Var("b") });
+            Assert.Equal(new[] { 34f, 56f, 7f }, new[] { vm.Var("a"), vm.Var("b"), vm.Var("e") });
         }
 
         [Fact]

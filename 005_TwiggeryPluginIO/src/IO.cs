@@ -188,7 +188,8 @@ namespace Twiggery.Plugin.IO
             {
                 throw new Exception("Invalid read file arguments");
             }
-            // An unknown handle or a write-only file leaves the list empty, returning no value.
+            // An unknown handle, a write-only file or the end of the file leaves the list empty,
+            // returning no value.
             args.Clear();
             if(files.ContainsKey(fid))
             {
@@ -202,14 +203,17 @@ namespace Twiggery.Plugin.IO
                     }
                     else
                     {
-                        // The buffer is exactly the count long, so Read only fits when index is 0;
-                        // for example count 4, index 0 reads up to 4 characters.
-                        char[] chars = new char[offset];
+                        // Read fills the buffer from index, so it holds index plus count
+                        // characters; for example count 4, index 1 reads up to 4 characters.
+                        char[] chars = new char[index + offset];
                         int c = fa.streamReader.Read(chars, index, offset);
-                        s = new string(chars);
+                        s = 0 == c ? null : new string(chars, index, c);
                     }
-                    float f = float.Parse(s);
-                    args.Add(f);
+                    if (null != s)
+                    {
+                        float f = float.Parse(s);
+                        args.Add(f);
+                    }
                 }
             }
                     
