@@ -43,6 +43,7 @@ namespace CodeLeaf
             {
                 flag = true;
             }
+            if (subKey != null) subKey.Close();
             if (flag)
             {
                 try
@@ -55,15 +56,17 @@ namespace CodeLeaf
                     string exePath = Application.StartupPath + "\\Twiggery.dll," + icoIndex;
                     RegistryKey key2 = hkey.CreateSubKey("DefaultIcon");
                     key2.SetValue("", exePath);
+                    key2.Close();
 
                     hkey.SetValue("", description);
-                    hkey = hkey.CreateSubKey("Shell");
-                    hkey = hkey.CreateSubKey("Open");
-                    hkey = hkey.CreateSubKey("Command");
+                    using (RegistryKey parent = hkey) hkey = parent.CreateSubKey("Shell");
+                    using (RegistryKey parent = hkey) hkey = parent.CreateSubKey("Open");
+                    using (RegistryKey parent = hkey) hkey = parent.CreateSubKey("Command");
 
                     // Quoting both the executable path and %1 keeps paths with spaces as one
                     // argument each.
                     hkey.SetValue("", "\"" + Application.ExecutablePath.ToString() + "\" \"%1\"");
+                    hkey.Close();
 
                     // The extension key's default value names the class key written above, which
                     // links the file extension to it.
@@ -71,6 +74,7 @@ namespace CodeLeaf
                     description = fileTypeName;
                     hkey = Registry.ClassesRoot.CreateSubKey(str);
                     hkey.SetValue("", description);
+                    hkey.Close();
                 }
                 catch { }
             }
