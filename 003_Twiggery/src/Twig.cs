@@ -61,8 +61,6 @@ namespace Twiggery
         protected virtual void parseHead()
         {
             // Skip 'if', 'elseif' or 'while'
-            int kwIndex = SyntaxChecker.GetInstance().FirstIndexOf(contextHead, "(");
-            int eThrow = SyntaxChecker.GetInstance().GetCloseBracketIndex(contextHead, kwIndex + 1, "(", ")");
             // Expects the head to be keyword, "(", formula, ")". For "if ( a > 1 )" the formula
             // left is "a > 1".
             contextHead.RemoveRange(0, 2);// Head and '('
@@ -128,8 +126,6 @@ namespace Twiggery
         protected virtual void parseTail()
         {
             // Skip 'if', 'elseif' or 'while'
-            int kwIndex = SyntaxChecker.GetInstance().FirstIndexOf(contextTail, "(");
-            int eThrow = SyntaxChecker.GetInstance().GetCloseBracketIndex(contextTail, kwIndex + 1, "(", ")");
             // Same layout as the head, taken from a do-while's trailing "while ( cond )".
             contextTail.RemoveRange(0, 2);// Head and '('
             contextTail.RemoveAt(contextTail.Count - 1);// ')'
@@ -388,19 +384,19 @@ namespace Twiggery
         public override void PushAsm(ref TVM vm)
         {
             BrokenTwig.GetInstance().BlockBeginFunction(ref vm);
-            TVM.Asm asmHcf = new TVM.HAL();
+            TVM.Asm asmHal = new TVM.HAL();
             // Instruction 0 must be this one, so the vm has to be empty when the function starts.
             // Its operand is written below.
-            vm.AsmPush(asmHcf);
+            vm.AsmPush(asmHal);
             base.PushAsm(ref vm);
             // HLT must be pushed before BlockEndFunction, because return jumps are aimed at the
             // last instruction.
             TVM.Asm asmHlt = new TVM.HLT();
             vm.AsmPush(asmHlt);
             BrokenTwig.GetInstance().BlockEndFunction(ref vm);
-            int totalArgs = SymbolTable.GetInstance().GetVariableCount();
+            int variableCount = SymbolTable.GetInstance().GetVariableCount();
             // Set after the body so it counts every variable registered while compiling.
-            vm[0].Operand[0] = totalArgs;
+            vm[0].Operand[0] = variableCount;
         }
     }
 

@@ -44,15 +44,15 @@ namespace Twiggery
 
             // Sets the addressing mode for the following compare: constant operand A against the
             // stack top.
-            TVM.Asm logPush = new TVM.LAM();      // LAM
-            logPush.Operand[0] = addressingMode;
-            vm.AsmPush(logPush);
+            TVM.Asm lam = new TVM.LAM();      // LAM
+            lam.Operand[0] = addressingMode;
+            vm.AsmPush(lam);
 
-            TVM.Asm eq = new TVM.CNE();   // CNE
-            eq.Operand[0] = 0;
-            eq.Operand[1] = 0;
+            TVM.Asm notEqual = new TVM.CNE();   // CNE
+            notEqual.Operand[0] = 0;
+            notEqual.Operand[1] = 0;
 
-            vm.AsmPush(eq);
+            vm.AsmPush(notEqual);
 
             TVM.Asm jumpIfTrue = new TVM.JF();                  // JF
             jumpIfTrue.Operand[0] = jumpBegin;

@@ -77,11 +77,11 @@ namespace Twiggery
         {
             contextBody = new List<LexiconSplitter.Element>();
 
-            int colon = SyntaxChecker.GetInstance().FirstIndexOf(context, ";");
+            int semicolon = SyntaxChecker.GetInstance().FirstIndexOf(context, ";");
 
-            if (-1 != colon)
+            if (-1 != semicolon)
             {
-                for (int i = 0; i < colon; i++)
+                for (int i = 0; i < semicolon; i++)
                 {
                     contextBody.Add(context[0]);
                     context.RemoveAt(0);
