@@ -643,7 +643,7 @@ namespace Twiggery
 		///	</summary>
 		public TVM()
 		{
-			this.CommonConstructor(64, 64);
+			this.CommonConstructor(STRING_TABLE_SIZE, FUNCTION_TABLE_SIZE);
 		}
 
 		///	<summary>Create a TVM instance with instructed string table size and function table size
@@ -1226,12 +1226,7 @@ namespace Twiggery
 
 			protected static float parseBytesToNumber(byte[] arg)
 			{
-				if (typeof(float) == typeof(float))
-					return BitConverter.ToSingle(arg, 0);
-				else if (typeof(float) == typeof(int))
-					return BitConverter.ToInt32(arg, 0);
-				else
-					return float.MinValue;
+				return BitConverter.ToSingle(arg, 0);
 			}
 
 			/// <summary>
