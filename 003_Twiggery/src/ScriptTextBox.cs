@@ -147,8 +147,8 @@ namespace Twiggery
 
 			// Coloring moves the selection, so the caret and selection length are saved here and
 			// restored afterwards.
-			int tPos = this.SelectionStart;
-			int sPos = this.SelectionLength;
+			int selectionStart = this.SelectionStart;
+			int selectionLength = this.SelectionLength;
 
 			lexicon.Split( this.Text );
 			
@@ -168,7 +168,7 @@ namespace Twiggery
 			}
 
 			// Restores the selection saved before coloring.
-			this.Select( tPos , sPos );
+			this.Select( selectionStart , selectionLength );
 
 			analyzing = false;
 		}

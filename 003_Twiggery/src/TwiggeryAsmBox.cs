@@ -42,9 +42,9 @@ namespace Twiggery
 
                 // Carries addressing mode state from one row to the next: a LAM sets the modes for
                 // the operands of the instructions after it.
-                int flagA = 0;
-                int flagB = 0;
-                int flagC = 0;
+                int mode = 0;
+                int modeA = 0;
+                int modeB = 0;
                 for (int i = 0; i < tvm.AsmCount; i++)
                 {
                     ListViewItem lvi = new ListViewItem();
@@ -53,11 +53,11 @@ namespace Twiggery
                     lvi.SubItems.Add(tvm[i].GetType().Name);
                     if (tvm[i].GetType() == typeof(TVM.LAM))
                     {
-                        flagA = (int)tvm[i].Operand[0];
+                        mode = (int)tvm[i].Operand[0];
                         // Splits the combined mode into the operand A mode (part 1) and operand B
                         // mode (part 0), the reverse of CombineAddressingMode.
-                        flagB = TVM.DepartAddressingMode(flagA, 1);
-                        flagC = TVM.DepartAddressingMode(flagA, 0);
+                        modeA = TVM.DepartAddressingMode(mode, 1);
+                        modeB = TVM.DepartAddressingMode(mode, 0);
                         // Shows the raw combined mode as eight hex digits.
                         lvi.SubItems.Add("0x" + string.Format("{0:X8}", (int)tvm[i].Operand[0]));
                     }
@@ -76,7 +76,7 @@ namespace Twiggery
                         {
                             string lvistrA = null;
                             // An unknown mode adds a null subitem so the columns stay aligned.
-                            switch (flagB)
+                            switch (modeA)
                             {
                                 case TVM.AM_RAM:
                                     lvistrA = "[" + tvm[i].Operand[0].ToString() + "]";
@@ -94,7 +94,7 @@ namespace Twiggery
                         if (tvm[i].Operand.Length >= 2)
                         {
                             string lvistrB = null;
-                            switch (flagC)
+                            switch (modeB)
                             {
                                 case TVM.AM_RAM:
                                     lvistrB = "[" + tvm[i].Operand[1].ToString() + "]";
