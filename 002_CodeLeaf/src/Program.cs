@@ -53,10 +53,10 @@ namespace CodeLeaf
 
                     // The icon comes from Twiggery.dll beside the executable, at the resource
                     // index passed in.
-                    string exePath = Application.StartupPath + "\\Twiggery.dll," + icoIndex;
-                    RegistryKey key2 = hkey.CreateSubKey("DefaultIcon");
-                    key2.SetValue("", exePath);
-                    key2.Close();
+                    string iconPath = Application.StartupPath + "\\Twiggery.dll," + icoIndex;
+                    RegistryKey iconKey = hkey.CreateSubKey("DefaultIcon");
+                    iconKey.SetValue("", iconPath);
+                    iconKey.Close();
 
                     hkey.SetValue("", description);
                     using (RegistryKey parent = hkey) hkey = parent.CreateSubKey("Shell");
