@@ -23,13 +23,13 @@ namespace Twiggery.Plugin.Core
             args.Clear();
             // A list's id is its position in the container. Nothing is ever removed from the
             // container except by list_init, so ids stay valid until then.
-            var l = (float)listContainer.Count;
+            var id = (float)listContainer.Count;
             listContainer.Add(new List<float>());
             for (var i = 0; i < size; i++)
             {
-                listContainer[(int)l].Add(0f);
+                listContainer[(int)id].Add(0f);
             }
-            args.Add(l);
+            args.Add(id);
         }
 
         public static void list_get(List<object> args)

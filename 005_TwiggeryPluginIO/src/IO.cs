@@ -82,7 +82,7 @@ namespace Twiggery.Plugin.IO
                         FileAttrib _fileAttrib = new FileAttrib(_file, _sw);
                         _fileAttrib.streamReader = _sr;
                         files[++idf] = _fileAttrib;
-                        fid = (float)idf;
+                        fid = idf;
                         break;
                     }
                 
@@ -96,7 +96,7 @@ namespace Twiggery.Plugin.IO
                         StreamWriter _sw = new StreamWriter(_file);
                         FileAttrib _fileAttrib = new FileAttrib(_file, _sw);
                         files[++idf] = _fileAttrib;
-                        fid = (float)idf;
+                        fid = idf;
                         break;
                     }
                     
@@ -106,7 +106,7 @@ namespace Twiggery.Plugin.IO
                         StreamReader _sr = new StreamReader(_file);
                         FileAttrib _fileAttrib = new FileAttrib(_file, _sr);
                         files[++idf] = _fileAttrib;
-                        fid = (float)idf;
+                        fid = idf;
                         break;
                     }
                     
@@ -168,18 +168,18 @@ namespace Twiggery.Plugin.IO
         /// </summary>
         public static void readFile(List<object> args)
         {
-            int offset = 0;
+            int count = 0;
             int index = 0;
             int fid = 0;
             if(args.Count == 3)
             {
-                offset = (int)(float)args[0];
+                count = (int)(float)args[0];
                 index = (int)(float)args[1];
                 fid = (int)(float)args[2];
             }
             else if(args.Count == 1)
             {
-                offset = -1;
+                count = -1;
                 index = -1;
                 fid = (int)(float)args[0];
                 
@@ -197,7 +197,7 @@ namespace Twiggery.Plugin.IO
                 if(fa.streamReader != null)
                 {
                     string s = null;
-                    if(-1 == offset)
+                    if(-1 == count)
                     {
                         s = fa.streamReader.ReadLine();
                     }
@@ -205,8 +205,8 @@ namespace Twiggery.Plugin.IO
                     {
                         // Read fills the buffer from index, so it holds index plus count
                         // characters; for example count 4, index 1 reads up to 4 characters.
-                        char[] chars = new char[index + offset];
-                        int c = fa.streamReader.Read(chars, index, offset);
+                        char[] chars = new char[index + count];
+                        int c = fa.streamReader.Read(chars, index, count);
                         s = 0 == c ? null : new string(chars, index, c);
                     }
                     if (null != s)

@@ -46,13 +46,13 @@ namespace Twiggery.Plugin.Math {
         }
 
         public static void log(List<object> args) {
-            var n = (float)args[0];
-            var bse = (float)args[1];
+            var bse = (float)args[0];
+            var n = (float)args[1];
             args.Clear();
 
             // The two-argument System.Math.Log(a, newBase) takes the base second, so args[1] is
             // the value and args[0] the base: [2, 8] gives 3.
-            var log = (float)System.Math.Log(bse, n);
+            var log = (float)System.Math.Log(n, bse);
 
             args.Add(log);
         }
@@ -71,7 +71,7 @@ namespace Twiggery.Plugin.Math {
             var n2 = (float)args[1];
             args.Clear();
 
-            var max = (float)System.Math.Max(n2, n1);
+            var max = System.Math.Max(n2, n1);
 
             args.Add(max);
         }
@@ -81,7 +81,7 @@ namespace Twiggery.Plugin.Math {
             var n2 = (float)args[1];
             args.Clear();
 
-            var min = (float)System.Math.Min(n2, n1);
+            var min = System.Math.Min(n2, n1);
 
             args.Add(min);
         }
@@ -106,12 +106,12 @@ namespace Twiggery.Plugin.Math {
         }
 
         public static void pow(List<object> args) {
-            var n = (float)args[0];
-            var pw = (float)args[1];
+            var pw = (float)args[0];
+            var n = (float)args[1];
             args.Clear();
 
             // Raises args[1] to the power args[0]: [3, 2] gives 2^3 = 8.
-            var pow = (float)System.Math.Pow(pw, n);
+            var pow = (float)System.Math.Pow(n, pw);
 
             args.Add(pow);
         }
@@ -119,7 +119,7 @@ namespace Twiggery.Plugin.Math {
         public static void random(List<object> args) {
             // The seed is only the current millisecond (0..999), so calls within the same
             // millisecond return the same value. This appends without clearing args.
-            var rnd = new Random((int)DateTime.Now.Millisecond);
+            var rnd = new Random(DateTime.Now.Millisecond);
 
             // NextDouble is in [0, 1).
             var random = (float)rnd.NextDouble();
@@ -160,7 +160,7 @@ namespace Twiggery.Plugin.Math {
             var n = (float)args[0];
             args.Clear();
 
-            var abs = (float)System.Math.Abs(n);
+            var abs = System.Math.Abs(n);
 
             args.Add(abs);
         }
@@ -230,13 +230,13 @@ namespace Twiggery.Plugin.Math {
         }
 
         public static void atan2(List<object> args) {
-            var n = (float)args[0];
-            var tng = (float)args[1];
+            var x = (float)args[0];
+            var y = (float)args[1];
             args.Clear();
 
             // System.Math.Atan2 takes (y, x), so y is args[1] and x is args[0]; the result is in
             // radians within [-π, π].
-            var atan2 = (float)System.Math.Atan2(tng, n);
+            var atan2 = (float)System.Math.Atan2(y, x);
 
             args.Add(atan2);
         }
